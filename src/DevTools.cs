@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class DevTools : MonoBehaviour
+{
+    public GameObject devMapCam;
+    public GameObject devVaultCam;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        devMapCam.SetActive(false);
+        devVaultCam.SetActive(false);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if(Input.GetKeyDown(KeyCode.Tab))
+        {
+            // Toggles the overview camera; when it is on, the player's input and the hacker GUI
+            // are turned off, and turned back on when it goes off.
+            bool act = devMapCam.activeSelf;
+            // These lookups assume each object exists; if any is missing, a null reference is
+            // thrown.
+            HackerGUI G = (HackerGUI)FindObjectOfType(typeof(HackerGUI));
+            G.GUIActive = act;
+            PlayerControls p = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
+            p.outOfFocus = !act;
+            CameraControls c = (CameraControls)FindObjectOfType(typeof(CameraControls));
+            c.outOfFocus = !act;
+            devMapCam.SetActive(!act);
+        }
+
+        if(Input.GetKeyDown(KeyCode.Backspace))
+        {
+            devVaultCam.SetActive(!devVaultCam.activeSelf);
+        }
+
+        if (Input.GetKeyDown(KeyCode.K))
+        {
+            PlayerControls hacker = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
+            Vector3 hPos = hacker.transform.position;
+
+            DroneManager manager = (DroneManager)FindObjectOfType(typeof(DroneManager));
+            // Goes through the same cooldown as a real sighting, so it can be ignored during one.
+            manager.GoAgro(hPos);
+        }
+    }
+}
