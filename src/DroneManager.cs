@@ -41,7 +41,7 @@ public class DroneManager : MonoBehaviour
         // alert restarts both.
         agroCooldown = 5f;
         agroCountdown = 20.0f;
-        SyncDB.singleton.NetworkisAlert = true;
+        SyncDB.singleton.isAlert = true;
         ServerInGameStats.AddToAlerts();
     }
     public void ReturnToWandering()
@@ -93,7 +93,7 @@ public class DroneManager : MonoBehaviour
             // The flag is cleared only when the countdown crosses zero, not on every frame
             // afterwards.
             if (agroCountdown <= 0)
-                SyncDB.singleton.NetworkisAlert = false;
+                SyncDB.singleton.isAlert = false;
         }
     }
 }

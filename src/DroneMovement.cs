@@ -23,7 +23,7 @@ public class DroneMovement : MonoBehaviour
     public void ChangeState(AIState newState)
     {
         state = newState;
-        GetComponent<Drone>().Networkstate = newState;
+        GetComponent<Drone>().state = newState;
         if (state == AIState.Scanning)
         {
             path = null;
@@ -65,7 +65,7 @@ public class DroneMovement : MonoBehaviour
     public void SetTarget(Vector3 pos)
     {
         state = AIState.Moving;
-        GetComponent<Drone>().Networkstate = AIState.Moving;
+        GetComponent<Drone>().state = AIState.Moving;
         path = pathfinder.AStarThat(transform.position, pos);
         animator.SetFloat("Speed", 1);
     }

@@ -57,9 +57,9 @@ public class LobbyInfoRenderer : MonoBehaviour
             stopButton.gameObject.SetActive(false);
         }
 
-        // A state past Off is not enough: the player object must also exist before its
+        // A state past Loading is not enough: the player object must also exist before its
         // isLocalPlayer can be read.
-        if (data.hackerState == SyncDB.CurrentState.Off || data.hackerObj == null)
+        if (data.hackerState == SyncDB.CurrentState.Loading || data.hackerObj == null)
         {
             hackerStatus.color = Color.gray;
             hackerStatus.text = "Not yet connected";
@@ -71,7 +71,7 @@ public class LobbyInfoRenderer : MonoBehaviour
                 data.hackerState == SyncDB.CurrentState.Ready ? " (Ready)" : "");
         }
 
-        if (data.securityState == SyncDB.CurrentState.Off || data.securityObj == null)
+        if (data.securityState == SyncDB.CurrentState.Loading || data.securityObj == null)
         {
             securityStatus.color = Color.gray;
             securityStatus.text = "Not yet connected";
@@ -93,14 +93,14 @@ public class LobbyInfoRenderer : MonoBehaviour
         {
             if (data.hackerState == SyncDB.CurrentState.Ready)
             {
-                data.hackerObj.CallCmd_ChangeStatus(SyncDB.CurrentState.WaitForReady);
+                data.hackerObj.Cmd_ChangeStatus(SyncDB.CurrentState.WaitForReady);
                 // The label names the next action, so it flips opposite to the state just
                 // requested.
                 readyButton.GetComponentInChildren<Text>().text = "Ready";
             }
             else
             {
-                data.hackerObj.CallCmd_ChangeStatus(SyncDB.CurrentState.Ready);
+                data.hackerObj.Cmd_ChangeStatus(SyncDB.CurrentState.Ready);
                 readyButton.GetComponentInChildren<Text>().text = "Not Ready";
             }
         }
@@ -108,12 +108,12 @@ public class LobbyInfoRenderer : MonoBehaviour
         {
             if (data.securityState == SyncDB.CurrentState.Ready)
             {
-                data.securityObj.CallCmd_ChangeStatus(SyncDB.CurrentState.WaitForReady);
+                data.securityObj.Cmd_ChangeStatus(SyncDB.CurrentState.WaitForReady);
                 readyButton.GetComponentInChildren<Text>().text = "Ready";
             }
             else
             {
-                data.securityObj.CallCmd_ChangeStatus(SyncDB.CurrentState.Ready);
+                data.securityObj.Cmd_ChangeStatus(SyncDB.CurrentState.Ready);
                 readyButton.GetComponentInChildren<Text>().text = "Not Ready";
             }
         }

@@ -67,16 +67,16 @@ public class SecurityUIController : MonoBehaviour
 
         if (currentScreen == SecurityScreen.BuyingCam)
         {
-            SyncDB.singleton.securityObj.CallCmd_SpawnCam(spawnPos, spawnRot);
+            SyncDB.singleton.securityObj.Cmd_SpawnCam(spawnPos, spawnRot);
         }
         if(currentScreen == SecurityScreen.BuyingDrone)
         {
-            SyncDB.singleton.securityObj.CallCmd_SpawnDrone(spawnPos);
+            SyncDB.singleton.securityObj.Cmd_SpawnDrone(spawnPos);
         }
         if(currentScreen == SecurityScreen.SetPos && lastDevice != null)
         {
             // Retargeting keeps the cooldown as it is; only buying resets it below.
-            SyncDB.singleton.securityObj.CallCmd_ChangeDroneTarget(lastDevice.id, spawnPos);
+            SyncDB.singleton.securityObj.Cmd_ChangeDroneTarget(lastDevice.id, spawnPos);
             ChangeControlPanel(SecurityScreen.BluePrint);
             return;
         }
