@@ -23,6 +23,7 @@ static class Play
         return go && go.activeInHierarchy;
     }
     public static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+    public static string V(Vector3 v) { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", v.x, v.y, v.z); }
 
     // Starts the role and readies both players.
     public static void ToPreGame(string role)
