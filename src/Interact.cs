@@ -81,6 +81,8 @@ public class Interact : MonoBehaviour {
     /// </summary>
     private void OnTriggerExit(Collider other)
     {
+        if (interactionTimer > 0)
+            BreakInteraction();
         hackerGUI.ChangeContextualAction("", Vector3.zero);
         currentInteractable = null;
     }
