@@ -134,8 +134,9 @@ public class BlueprintRaycaster : MonoBehaviour
 
         camIcon.SetActive(c == BlueprintContext.SpawnCam);
         droneIcon.SetActive(c == BlueprintContext.SpawnDrone);
-        // Preview is hidden when nothing is being placed.
+        // Preview is hidden when nothing is being placed, and starts back at the cursor.
         previewHolder.gameObject.SetActive(c != BlueprintContext.None);
+        previewHolder.transform.position = transform.position;
     }
 
     void Awake()
