@@ -366,7 +366,6 @@ public static class Scene
         controller.deviceBlockPrefab = deviceBlockPrefab;
         controller.feedTexture = new RenderTexture(256, 256, 16) { name = "Feed" };
         controller.feed = Obj("Feed", ui);
-        controller.feed.AddComponent<RawImage>().texture = controller.feedTexture;
         controller.feed.SetActive(false);
         controller.status = Label(ui, "Status", "Patrol");
         controller.camCoolDown = 10;

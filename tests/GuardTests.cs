@@ -18,10 +18,10 @@ public class GuardTests
         // The hacker waits far off, where the game will start.
         Play.Do("remote 1 Cmd_RefreshHackerPos 0,0,-100", "remote 2 Cmd_SpawnDrone 30,2,0", "wait 0.1");
         Drone drone = Play.Find<Drone>();
-        float yaw = drone.transform.eulerAngles.y;
+        float yaw = drone.transform.rotation.eulerAngles.y;
         Play.Do("wait 2.8");
         Assert.Equal(AIState.Scanning, drone.state);
-        Assert.NotEqual(yaw, drone.transform.eulerAngles.y);
+        Assert.NotEqual(yaw, drone.transform.rotation.eulerAngles.y);
 
         float movedAt = -1;
         for (int frame = 0; frame < 3000 && (movedAt < 0 || drone.state != AIState.Scanning); frame++)
@@ -80,14 +80,14 @@ public class GuardTests
         Transform cam = Play.Find<CCTVCam>().transform;
         List<float> yaws = new List<float>();
         for (int frame = 0; frame < 400; frame++, Engine.Frame())
-            yaws.Add(cam.eulerAngles.y);
+            yaws.Add(cam.rotation.eulerAngles.y);
         Assert.All(yaws, y => Assert.InRange(y, 209.9f, 330.1f));
         Assert.True(yaws.Max() - yaws.Min() > 60);
 
         cam.GetComponent<CCTVCamRotation>().enabled = false;
         int alerts = ServerInGameStats.alerts;
-        Play.Do("remote 1 Cmd_RefreshHackerPos " + Play.V(cam.position + cam.forward * 5 + Vector3.down), "wait 0.4");
-        Vector3 seenAt = cam.position + cam.forward * 5;
+        Play.Do("remote 1 Cmd_RefreshHackerPos " + Play.V(cam.position + cam.rotation * Vector3.forward * 5 + Vector3.down), "wait 0.4");
+        Vector3 seenAt = cam.position + cam.rotation * Vector3.forward * 5;
         Assert.True(Play.Db.isAlert);
         Assert.Equal(new Vector3(seenAt.x, 1.8f, seenAt.z), DroneManager.singleton.agroPoint.position);
         Assert.Equal(AIState.Alerted, Play.Find<Drone>().state);

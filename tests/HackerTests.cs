@@ -59,10 +59,10 @@ public class HackerTests
         Assert.Equal(1, Play.Db.hackerPosture);
 
         Transform focus = player.Find("CamFocus");
-        float yaw = focus.eulerAngles.y;
+        float yaw = focus.rotation.eulerAngles.y;
         Play.Do("axis Mouse Y -5", "axis Mouse X 1", "wait 0.5", "axis Mouse Y 0", "axis Mouse X 0");
         Assert.Equal(20, focus.localRotation.eulerAngles.x, 2);
-        Assert.NotEqual(yaw, focus.eulerAngles.y);
+        Assert.NotEqual(yaw, focus.rotation.eulerAngles.y);
 
         Transform cam = focus.Find("Camera");
         Play.Do("key Mouse2", "wait 1");

@@ -36,7 +36,7 @@ public class LevelTests
 
     static string Layout(Dictionary<(int, int), Transform> tiles)
     {
-        return string.Join(";", tiles.Values.Select(t => t.name + t.position + t.eulerAngles.y))
+        return string.Join(";", tiles.Values.Select(t => t.name + t.position + t.rotation.eulerAngles.y))
             + string.Join(";", GameObject.FindGameObjectsWithTag("Terminal").Select(t => t.transform.position.ToString()));
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine.Networking
 
     public class NetworkConnection
     {
-        public int connectionId;
         public GameObject playerObject;
     }
 
@@ -95,7 +94,6 @@ namespace UnityEngine.Networking
 
         [System.NonSerialized] List<NetworkConnection> connections = new List<NetworkConnection>();
         [System.NonSerialized] NetworkConnection localConnection;
-        [System.NonSerialized] int nextConnectionId;
         [System.NonSerialized] bool connecting;
 
         // One manager lives across scenes; a later one destroys itself.
@@ -173,7 +171,7 @@ namespace UnityEngine.Networking
 
         NetworkConnection Connect(bool local)
         {
-            NetworkConnection conn = new NetworkConnection { connectionId = nextConnectionId++ };
+            NetworkConnection conn = new NetworkConnection();
             connections.Add(conn);
             OnServerConnect(conn);
             conn.playerObject = Instantiate(playerPrefab);

@@ -42,8 +42,6 @@ namespace UnityEngine.Events
         List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke()
         {
@@ -79,10 +77,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public float fillAmount = 1f;
-    }
-    public class RawImage : Graphic
-    {
-        public Texture texture;
     }
     public class Selectable : MonoBehaviour
     {

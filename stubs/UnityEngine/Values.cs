@@ -52,7 +52,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material;
     }
     public class MeshRenderer : Renderer { }
@@ -77,7 +76,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Color color = Color.white;
         public Material(string name) { this.name = name; }
     }
     public class Texture : Object { }
