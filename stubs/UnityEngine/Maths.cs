@@ -223,8 +223,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static int currentSeed;
-        static System.Random rng = new System.Random(0);
+        // Starts from a varying state, as the engine's does.
+        static int currentSeed = System.Environment.TickCount;
+        static System.Random rng = new System.Random(currentSeed);
 
         // Re-seeds the generator, so one seed gives one sequence.
         public static int seed
