@@ -300,7 +300,8 @@ public static class Scene
     static GameObject HackerPlayer(GameObject hackerCanvas)
     {
         GameObject player = Prefab("HackerPlayer");
-        player.layer = 8;
+        // Ignore Raycast: in a hacker's run the server's sight checks share this scene.
+        player.layer = 2;
         Animator model = Obj("Model", player, "Untagged", 8).AddComponent<Animator>();
         GameObject focus = At(Obj("CamFocus", player, "Untagged", 8), 0, 1.5f, 0);
         GameObject target = At(Obj("CamTarget", focus, "Untagged", 8), 0.5f, 0, -3);

@@ -186,4 +186,16 @@ public class HackerTests
         Play.Do("wait 3");
         Assert.Null(GameObject.Find("/Canvas/Spotted(Clone)"));
     }
+
+    [Fact]
+    public void ACameraAheadOfTheHackerSpotsHerInHerOwnRun()
+    {
+        Play.ToPreGame("hacker");
+        Play.Do("click /Canvas/HackerPreGame/Spawn0", "key Return", "wait 5.5");
+        Play.Do("remote Cmd_SpawnCam " + Play.V(Player.transform.position + new Vector3(0, 2, 6)) + " 0,0,0");
+        for (int i = 0; i < 30 && !Play.Db.isAlert; i++)
+            Play.Do("wait 0.3");
+        Assert.True(Play.Db.isAlert);
+        Assert.Equal("You have been spotted!", Play.Text("/Canvas/Spotted(Clone)/Text"));
+    }
 }
