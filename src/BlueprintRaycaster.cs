@@ -120,7 +120,7 @@ public class BlueprintRaycaster : MonoBehaviour
     {
         // Called from the cursor's Start, possibly before this Start has fetched the renderer.
         if (!lineRend)
-            return;
+            lineRend = previewHolder.GetComponent<LineRenderer>();
         // Line width and preview scale follow zoom; size 30 gives width 0.3 and scale 10.
         lineRend.startWidth = zoom/100;
         lineRend.endWidth = zoom/100;

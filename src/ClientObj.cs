@@ -136,7 +136,7 @@ public class ClientObj : NetworkBehaviour
     {
         if (isLocalPlayer)
             Cmd_ChangeStatus(SyncDB.CurrentState.WaitForClients);
-        if (team != PlayerTeam.None)
+        else if (team != PlayerTeam.None)
             OnChangePlayerTeam(team);
     }
 

@@ -53,7 +53,8 @@ public class LobbyInfoRenderer : MonoBehaviour
         {
             // Clients can only toggle readiness while waiting or ready, so in any other state the
             // button is disabled.
-            readyButton.interactable = data.hackerState == SyncDB.CurrentState.WaitForReady || data.hackerState == SyncDB.CurrentState.Ready;
+            SyncDB.CurrentState ownState = (data.hackerObj && data.hackerObj.isLocalPlayer) ? data.hackerState : data.securityState;
+            readyButton.interactable = ownState == SyncDB.CurrentState.WaitForReady || ownState == SyncDB.CurrentState.Ready;
             stopButton.gameObject.SetActive(false);
         }
 
@@ -89,7 +90,7 @@ public class LobbyInfoRenderer : MonoBehaviour
         SyncDB data = SyncDB.singleton;
         // Any client that is not the local hacker is taken to be security, so securityObj must be
         // set here.
-        if (data.hackerObj.isLocalPlayer)
+        if (data.hackerObj && data.hackerObj.isLocalPlayer)
         {
             if (data.hackerState == SyncDB.CurrentState.Ready)
             {

@@ -64,7 +64,7 @@ public class ObjectiveManager : MonoBehaviour {
 
         if (newObj == Objectives.MainTerminal)
         {
-            hackerGUI.AddIcon("Main Terminal", new Vector3(3, 0, 0), hackerGUI.targetTexture);
+            hackerGUI.AddIcon("Main Terminal", GameObject.FindWithTag("MainTerminal").transform.position, hackerGUI.targetTexture);
             hackerGUI.ChangeObjective("Hack the main terminal");
             GameObject.FindWithTag("MainTerminal").GetComponent<Interactable>().active = true;
         }

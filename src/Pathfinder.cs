@@ -53,9 +53,8 @@ public class Pathfinder : MonoBehaviour
     }
     float EstimateCost(Vector3 startPos, Vector3 targetPos)
     {
-        // Squared distance is used as the heuristic and is mixed with plain-distance edge costs,
-        // so the search favours nearness to the goal over the shortest route.
-        float cost = (startPos - targetPos).sqrMagnitude;
+        // Straight-line distance, in the same units as the edge costs.
+        float cost = (startPos - targetPos).magnitude;
         return cost;
     }
 
@@ -110,8 +109,7 @@ public class Pathfinder : MonoBehaviour
             float d = Vector3.Distance(p.transform.position, targetPosition);
             if (d < closestDist)
             {
-                // Reachability is tested against the starting position, not the target.
-                if (p.ShootRaycast(startingPosition, d))
+                if (p.ShootRaycast(targetPosition, d))
                 {
                     closestDist = d;
                     targetPoint = p;
@@ -120,7 +118,7 @@ public class Pathfinder : MonoBehaviour
         }
         if (targetPoint == null)
         {
-            Debug.Log("Couldn't find closest to " + startingPosition);
+            Debug.Log("Couldn't find closest to " + targetPosition);
             return null;
         }
 

@@ -181,6 +181,8 @@ public class SyncDB : NetworkBehaviour
         if(securityObj.isLocalPlayer)
         {
             SecurityUIController.singleton.ChangeStatus(alert ? "Alert" : "Patrol");
+            if (!alert)
+                return;
             GameObject obj = Instantiate(terminalHacked, GameObject.Find("/Canvas").transform);
             obj.GetComponentInChildren<Text>().text = "The hacker has been spotted";
         }

@@ -66,6 +66,13 @@ public class GuardTests
         for (int i = 1; i < path.pathPoints.Count; i++)
             Assert.Contains(path.pathPoints[i], path.pathPoints[i - 1].neighbors.Keys);
 
+        // A wall that hides the goal's nearest point from the start, but not from the goal.
+        GameObject wall = new GameObject("Wall") { layer = 9 };
+        wall.transform.position = new Vector3(58.5f, 1.8f, -30);
+        wall.AddComponent<BoxCollider>().size = new Vector3(1, 1, 1);
+        path = Play.Find<Pathfinder>().AStarThat(new Vector3(-58, 2, 1), new Vector3(61, 2, -29));
+        Assert.Equal(new Vector3(60, 1.8f, -30), path.pathPoints.Last().transform.position);
+
         GameObject cage = new GameObject("Cage") { layer = 9 };
         cage.transform.position = new Vector3(-58, 2, 1);
         cage.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);

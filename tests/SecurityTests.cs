@@ -150,6 +150,7 @@ public class SecurityTests
         Assert.Equal("The hacker has been spotted", Play.Text("/Canvas/TerminalHacked(Clone)/Text"));
         Play.Do("wait 20");
         Assert.Equal("Patrol", Play.Text(UI + "Status"));
+        Assert.Null(GameObject.Find("/Canvas/TerminalHacked(Clone)"));
 
         Play.Db.NeutraliseHacker();
         Play.Do("wait 0.1");

@@ -84,8 +84,6 @@ namespace UnityEngine
                     b.started = true;
                     any = true;
                     Send(b, "Start");
-                    // What a client first receives calls no hook: the values its Start saw.
-                    if (b is NetworkBehaviour nb) nb.Snapshot();
                 }
                 if (!any) break;
             }

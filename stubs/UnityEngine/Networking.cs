@@ -51,7 +51,7 @@ namespace UnityEngine.Networking
             return list;
         }
 
-        // The values the client has seen: the first value (after Awake, then Start) calls no hook.
+        // The values the client has seen: the first value (after Awake) calls no hook.
         internal void Snapshot()
         {
             seen = Hooks(GetType()).ConvertAll(h => h.field.GetValue(this)).ToArray();
