@@ -22,12 +22,12 @@ public class DevTools : MonoBehaviour
             bool act = devMapCam.activeSelf;
             // These lookups assume each object exists; if any is missing, a null reference is
             // thrown.
-            HackerGUI G = (HackerGUI)FindObjectOfType(typeof(HackerGUI));
-            G.GUIActive = act;
-            PlayerControls p = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
-            p.outOfFocus = !act;
-            CameraControls c = (CameraControls)FindObjectOfType(typeof(CameraControls));
-            c.outOfFocus = !act;
+            HackerGUI hackerGUI = (HackerGUI)FindObjectOfType(typeof(HackerGUI));
+            hackerGUI.GUIActive = act;
+            PlayerControls playerControls = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
+            playerControls.outOfFocus = !act;
+            CameraControls cameraControls = (CameraControls)FindObjectOfType(typeof(CameraControls));
+            cameraControls.outOfFocus = !act;
             devMapCam.SetActive(!act);
         }
 

@@ -9,26 +9,26 @@ public class HackerObj : NetworkBehaviour
 
     void SpawnHacker(int spawnPointIndex)
     {
-        GameObject hackerObj = (GameObject)Resources.Load("Hacker/HackerPlayer");
+        GameObject hackerPrefab = (GameObject)Resources.Load("Hacker/HackerPlayer");
         GameObject spawnPoint = GameObject.FindGameObjectsWithTag("SpawnPoint")[spawnPointIndex];
-        hackerCharacter = Instantiate(hackerObj, spawnPoint.transform.position, spawnPoint.transform.rotation);
+        hackerCharacter = Instantiate(hackerPrefab, spawnPoint.transform.position, spawnPoint.transform.rotation);
     }
 
     void SpawnHacker()
     {
-        int spawnHacker = data.hackerSpawnPoint;
+        int spawnChoice = data.hackerSpawnPoint;
         int spawnPointIndex = -1;
         GameObject[] activeSpawnPoints = GameObject.FindGameObjectsWithTag("SpawnPoint");
-        if (spawnHacker == -1)
-            spawnHacker = Random.Range(0, activeSpawnPoints.Length);
+        if (spawnChoice == -1)
+            spawnChoice = Random.Range(0, activeSpawnPoints.Length);
         for (int x=0;x<activeSpawnPoints.Length;x++)
         {
             Vector3 spawnPos = activeSpawnPoints[x].transform.position;
-            if (spawnHacker == 0 && Mathf.Abs(spawnPos.z) < 1)
+            if (spawnChoice == 0 && Mathf.Abs(spawnPos.z) < 1)
                 spawnPointIndex = x;
-            if (spawnHacker == 1 && spawnPos.z > 30)
+            if (spawnChoice == 1 && spawnPos.z > 30)
                 spawnPointIndex = x;
-            if (spawnHacker == 2 && spawnPos.z < -30)
+            if (spawnChoice == 2 && spawnPos.z < -30)
                 spawnPointIndex = x; 
         }
         SpawnHacker(spawnPointIndex);

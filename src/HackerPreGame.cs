@@ -18,8 +18,8 @@ public class HackerPreGame : MonoBehaviour
 
     private void RefreshCanvas()
     {
-        foreach (var i in buttons)
-            i.color = Color.white;
+        foreach (var button in buttons)
+            button.color = Color.white;
         // The highlight index must be a valid index into buttons, or this throws.
         buttons[data.hackerSpawnPoint].color = new Color(0.48f, 0.84f, 0.95f);
     }

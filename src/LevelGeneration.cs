@@ -57,7 +57,7 @@ public class LevelGeneration : MonoBehaviour
         blocks.Add(x + "," + y, block);
     }
 
-    void AddEntrance(bool up)
+    void AddExit(bool up)
     {
         // Picks a column in the right half of the grid, centred. With HOR_SIZE 5 the range is
         // 3..4, shifted to 1..2; with 6 it is 3..5, shifted to 1..3.
@@ -65,7 +65,7 @@ public class LevelGeneration : MonoBehaviour
         x -= (HOR_SIZE - 1) / 2;
         int y = up ? VERT_SIZE - 1 : 0;
         y -= (VERT_SIZE - 1) / 2;
-        // If an extra block was added beyond that edge of the column, the entrance moves onto it
+        // If an extra block was added beyond that edge of the column, the exit moves onto it
         // so it stays on the outermost row.
         if (up)
         {
@@ -125,8 +125,8 @@ public class LevelGeneration : MonoBehaviour
         // room (type 2). With HOR_SIZE 5 that is "-2,0".
         blocks[(1 - HOR_SIZE) / 2 + ",0"].type = 1;
         blocks["0,0"].type = 2;
-        AddEntrance(true);
-        AddEntrance(false);
+        AddExit(true);
+        AddExit(false);
         
         // Cut some connections
         for (int i = 1; i < HOR_SIZE; i++)
@@ -263,27 +263,27 @@ public class LevelGeneration : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             bool valid = false;
-            GameObject actist = null;
+            GameObject terminalPoint = null;
 
             // Retries random points until one fits; this never ends if no set of points meets
             // those distances.
             while (!valid)
             {
-                actist = termPoints[Random.Range(0, termPoints.Length)];
-                if (actist.transform.position.sqrMagnitude > 30 * 30 * 4)
+                terminalPoint = termPoints[Random.Range(0, termPoints.Length)];
+                if (terminalPoint.transform.position.sqrMagnitude > 30 * 30 * 4)
                 {
                     valid = true;
                     foreach (GameObject go in chosenPoints)
                     {
-                        if (Vector3.Distance(go.transform.position, actist.transform.position) < 50)
+                        if (Vector3.Distance(go.transform.position, terminalPoint.transform.position) < 50)
                             valid = false;
                     }
                 }
             }
 
-            chosenPoints.Add(actist);
+            chosenPoints.Add(terminalPoint);
 
-            Instantiate(terminalPrefab, actist.transform.position, actist.transform.rotation, actist.transform);
+            Instantiate(terminalPrefab, terminalPoint.transform.position, terminalPoint.transform.rotation, terminalPoint.transform);
         }
     }
 

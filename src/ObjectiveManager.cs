@@ -51,11 +51,11 @@ public class ObjectiveManager : MonoBehaviour {
             if (currentObjective != newObj) terminalsLeft = terminals.Length; 
             for (int y = 0; y < terminals.Length; y++)
             {
-                Interactable active = terminals[y].GetComponent<Interactable>();
-                if (active)
+                Interactable interactable = terminals[y].GetComponent<Interactable>();
+                if (interactable)
                 {
-                    if (currentObjective != newObj) active.active = true;
-                    if (active.active) hackerGUI.AddIcon("Terminal " + y, terminals[y].transform.position, hackerGUI.targetTexture);
+                    if (currentObjective != newObj) interactable.active = true;
+                    if (interactable.active) hackerGUI.AddIcon("Terminal " + y, terminals[y].transform.position, hackerGUI.targetTexture);
                 }
                 else Debug.Log("Terminal with no Interactable at " + terminals[y].transform.position);
             }
@@ -75,10 +75,10 @@ public class ObjectiveManager : MonoBehaviour {
             GameObject[] exits = GameObject.FindGameObjectsWithTag("Exit");
             for (int x = 0; x < exits.Length; x++)
             {
-                Interactable active = exits[x].GetComponent<Interactable>();
-                if (active)
+                Interactable interactable = exits[x].GetComponent<Interactable>();
+                if (interactable)
                 {
-                    active.active = true;
+                    interactable.active = true;
                     hackerGUI.AddIcon("Exit " + x, exits[x].transform.position, hackerGUI.exitTexture);
                 }
                 else Debug.Log("Exit with no Interactable at " + exits[x].transform.position);

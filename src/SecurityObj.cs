@@ -13,8 +13,8 @@ public class SecurityObj : NetworkBehaviour
 
     void SpawnHacker()
     {
-        var hack = Resources.Load("Hacker/HackerPuppet") as GameObject;
-        data.hackerCharacter = Instantiate(hack, data.hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
+        var puppetPrefab = Resources.Load("Hacker/HackerPuppet") as GameObject;
+        data.hackerCharacter = Instantiate(puppetPrefab, data.hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
     }
     void Start()
     {

@@ -259,8 +259,8 @@ public class SyncDB : NetworkBehaviour
                     // the last synced hacker position.
                     if(hackerCharacter == null)
                     {
-                        var hack = Resources.Load("Hacker/HackerPuppetServer") as GameObject;
-                        hackerCharacter = Instantiate(hack, hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
+                        var puppetPrefab = Resources.Load("Hacker/HackerPuppetServer") as GameObject;
+                        hackerCharacter = Instantiate(puppetPrefab, hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
                     }
                     break;
 
