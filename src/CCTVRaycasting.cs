@@ -44,7 +44,7 @@ public class CCTVRaycasting : MonoBehaviour
     void CheckForHacker()
     {
         // Aims one unit above the puppet's origin so checks hit the body rather than the feet.
-        Vector3 HackerPos = target.position + new Vector3(0,1,0);
+        Vector3 HackerPos = target.position + Vector3.up;
         // Detection range depends on posture: 0 gives 10, 1 gives 15, and any other value gives 5.
         float checkDistance = data.hackerPosture == 0 ? 10 : (data.hackerPosture == 1 ? 15 : 5);
 

@@ -57,7 +57,7 @@ public class DroneManager : MonoBehaviour
 
     public void SpawnDrone(Vector3 spawnPos)
     {
-        GameObject newDroneObj = Instantiate(dronePrefab, spawnPos, Quaternion.Euler(0f, 0f, 0f));
+        GameObject newDroneObj = Instantiate(dronePrefab, spawnPos, Quaternion.identity);
         // Spawned on the network before the server-only components are added, so those components
         // exist only on this instance.
         NetworkServer.Spawn(newDroneObj);

@@ -94,7 +94,7 @@ public class HackerGUI : MonoBehaviour
         defaultStyle_28.fontSize = 28;
         defaultStyle_20 = new GUIStyle(defaultStyle);
         defaultStyle_20.fontSize = 20;
-        Instantiate(hackerCanvas, Vector3.zero, Quaternion.Euler(Vector3.zero));
+        Instantiate(hackerCanvas, Vector3.zero, Quaternion.identity);
     }
 
     void OnGUI()

@@ -63,7 +63,7 @@ public class Interact : MonoBehaviour {
         Quaternion lerpRot = Quaternion.LookRotation(-offset);
         transform.position = Vector3.Lerp(transform.position, lerpPos, 0.5f);
         transform.rotation = Quaternion.Lerp(transform.rotation, lerpRot, 0.5f);
-        sarahAnimator.transform.localRotation = Quaternion.Lerp(sarahAnimator.transform.localRotation, Quaternion.Euler(Vector3.zero), 0.5f);
+        sarahAnimator.transform.localRotation = Quaternion.Lerp(sarahAnimator.transform.localRotation, Quaternion.identity, 0.5f);
     }
 
     private void OnTriggerEnter(Collider other)

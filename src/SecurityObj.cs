@@ -14,7 +14,7 @@ public class SecurityObj : NetworkBehaviour
     void SpawnHacker()
     {
         var puppetPrefab = Resources.Load("Hacker/HackerPuppet") as GameObject;
-        data.hackerCharacter = Instantiate(puppetPrefab, data.hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
+        data.hackerCharacter = Instantiate(puppetPrefab, data.hackerPos, Quaternion.identity).GetComponent<HackerPuppet>();
     }
     void Start()
     {
@@ -22,7 +22,7 @@ public class SecurityObj : NetworkBehaviour
         client = GetComponent<ClientObj>();
         data = SyncDB.singleton;
         inGame = false;
-        Instantiate((GameObject)Resources.Load("Hacker/HackerCanvas"), Vector3.zero, Quaternion.Euler(Vector3.zero));
+        Instantiate((GameObject)Resources.Load("Hacker/HackerCanvas"), Vector3.zero, Quaternion.identity);
     }
 
     // Update is called once per frame

@@ -45,7 +45,7 @@ public class SecurityUIController : MonoBehaviour
 
             // Casts down from 1 unit above to 1 unit below the cursor, hitting only layer-10 icon
             // colliders.
-            Vector3 pos = bpRaycaster.previewHolder.transform.position + Vector3.up * 1f;
+            Vector3 pos = bpRaycaster.previewHolder.transform.position + Vector3.up;
             int layerMask = (1 << 10);
             if (Physics.Raycast(pos, Vector3.down, out RaycastHit h, 2f, layerMask))
             {

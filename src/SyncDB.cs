@@ -260,7 +260,7 @@ public class SyncDB : NetworkBehaviour
                     if(hackerCharacter == null)
                     {
                         var puppetPrefab = Resources.Load("Hacker/HackerPuppetServer") as GameObject;
-                        hackerCharacter = Instantiate(puppetPrefab, hackerPos, Quaternion.Euler(0, 0, 0)).GetComponent<HackerPuppet>();
+                        hackerCharacter = Instantiate(puppetPrefab, hackerPos, Quaternion.identity).GetComponent<HackerPuppet>();
                     }
                     break;
 
