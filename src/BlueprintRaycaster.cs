@@ -22,8 +22,7 @@ public class BlueprintRaycaster : MonoBehaviour
         lineRend.positionCount = 2;
         lineRend.startColor = color;
         lineRend.endColor = color;
-        Vector3[] linePos = new Vector3[] { start, end };
-        lineRend.SetPositions(linePos);
+        lineRend.SetPositions(new Vector3[] { start, end });
     }    
     void DrawLine(Vector3 start, Vector3 end)
     {

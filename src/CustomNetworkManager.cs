@@ -7,8 +7,7 @@ public class CustomNetworkManager : NetworkManager
     public override void OnServerConnect(NetworkConnection conn)
     {
         base.OnServerConnect(conn);
-        SyncDB data = SyncDB.singleton;
-        data.nrOfPlayers += 1;
+        SyncDB.singleton.nrOfPlayers += 1;
     }
 
     public override void OnServerDisconnect(NetworkConnection conn)

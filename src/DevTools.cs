@@ -39,11 +39,9 @@ public class DevTools : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.K))
         {
             PlayerControls hacker = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
-            Vector3 hPos = hacker.transform.position;
-
             DroneManager manager = (DroneManager)FindObjectOfType(typeof(DroneManager));
             // Goes through the same cooldown as a real sighting, so it can be ignored during one.
-            manager.GoAgro(hPos);
+            manager.GoAgro(hacker.transform.position);
         }
     }
 }

@@ -36,7 +36,6 @@ public class DeviceUIBlock : MonoBehaviour
         device.uiBlock = this;
         RefreshCanvas();
 
-        Button b = GetComponent<Button>();
-        b.onClick.AddListener(OnDeviceClick);
+        GetComponent<Button>().onClick.AddListener(OnDeviceClick);
     }
 }

@@ -48,8 +48,7 @@ public class HackerObj : NetworkBehaviour
         {
             if (hackerCharacter == null)
                 SpawnHacker();
-            Vector3 hackerPosition = hackerCharacter.transform.position;
-            client.Cmd_RefreshHackerPos(hackerPosition);
+            client.Cmd_RefreshHackerPos(hackerCharacter.transform.position);
 
         }
         

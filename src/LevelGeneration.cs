@@ -199,12 +199,11 @@ public class LevelGeneration : MonoBehaviour
                 }
                 if (sides == 3)
                 {
-                    int orientation = 0;
                     // With three sides open, the one missing side decides the turn; a missing up
                     // side leaves 0.
-                    orientation += (block.right == null ? 1 : 0)
-                                 + (block.down == null ? 2 : 0)
-                                 + (block.left == null ? 3 : 0);
+                    int orientation = (block.right == null ? 1 : 0)
+                                    + (block.down == null ? 2 : 0)
+                                    + (block.left == null ? 3 : 0);
                     prefab = blocks_3d[Random.Range(0, blocks_3d.Count)];
                     rotation = 90 * orientation - 90;
                 }

@@ -10,7 +10,7 @@ public class PathPoint : MonoBehaviour
     {
         // Only layer 9 blocks the path graph; other colliders are ignored.
         int layerMask = (1 << 9);
-        if (Physics.Raycast(transform.position, targetPos - transform.position, out RaycastHit h, dist, layerMask))
+        if (Physics.Raycast(transform.position, targetPos - transform.position, dist, layerMask))
         {
             return false;
         }
@@ -20,8 +20,6 @@ public class PathPoint : MonoBehaviour
     public void Init(List<PathPoint> allPathPoints)
     {
         neighbors = new Dictionary<PathPoint, float>();
-        // This result is ignored, and a zero distance cannot hit anything.
-        ShootRaycast(Vector3.zero, 0);
         foreach(PathPoint p in allPathPoints)
         {
             if (p == this) continue;

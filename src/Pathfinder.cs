@@ -54,8 +54,7 @@ public class Pathfinder : MonoBehaviour
     float EstimateCost(Vector3 startPos, Vector3 targetPos)
     {
         // Straight-line distance, in the same units as the edge costs.
-        float cost = (startPos - targetPos).magnitude;
-        return cost;
+        return (startPos - targetPos).magnitude;
     }
 
     Path RecreatePath(Dictionary<PathPoint, PathPoint> cameFrom, PathPoint current)
@@ -187,10 +186,9 @@ public class Pathfinder : MonoBehaviour
 
     public Path RandomPath(Vector3 startingPosition)
     {
-        PathPoint currentPoint;
         // Picks any point, including unreachable ones, in which case AStarThat returns null.
         int i = Random.Range(0, allPathPoints.Count);
-        currentPoint = allPathPoints[i];
+        PathPoint currentPoint = allPathPoints[i];
 
         return AStarThat(startingPosition, currentPoint.transform.position);
     }
