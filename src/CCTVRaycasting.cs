@@ -92,7 +92,7 @@ public class CCTVRaycasting : MonoBehaviour
         if(target == null)
         {
             // The puppet may not exist yet, so the search is retried each frame until it is found.
-            HackerPuppet p = (HackerPuppet)FindObjectOfType(typeof(HackerPuppet));
+            HackerPuppet p = FindObjectOfType<HackerPuppet>();
             if (p == null)
                 return;
 

@@ -22,11 +22,11 @@ public class DevTools : MonoBehaviour
             bool act = devMapCam.activeSelf;
             // These lookups assume each object exists; if any is missing, a null reference is
             // thrown.
-            HackerGUI hackerGUI = (HackerGUI)FindObjectOfType(typeof(HackerGUI));
+            HackerGUI hackerGUI = FindObjectOfType<HackerGUI>();
             hackerGUI.GUIActive = act;
-            PlayerControls playerControls = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
+            PlayerControls playerControls = FindObjectOfType<PlayerControls>();
             playerControls.outOfFocus = !act;
-            CameraControls cameraControls = (CameraControls)FindObjectOfType(typeof(CameraControls));
+            CameraControls cameraControls = FindObjectOfType<CameraControls>();
             cameraControls.outOfFocus = !act;
             devMapCam.SetActive(!act);
         }
@@ -38,8 +38,8 @@ public class DevTools : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.K))
         {
-            PlayerControls hacker = (PlayerControls)FindObjectOfType(typeof(PlayerControls));
-            DroneManager manager = (DroneManager)FindObjectOfType(typeof(DroneManager));
+            PlayerControls hacker = FindObjectOfType<PlayerControls>();
+            DroneManager manager = FindObjectOfType<DroneManager>();
             // Goes through the same cooldown as a real sighting, so it can be ignored during one.
             manager.GoAgro(hacker.transform.position);
         }

@@ -22,7 +22,7 @@ public class LobbyInfoRenderer : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        nMngr = (CustomNetworkManager)GameObject.FindObjectOfType(typeof(CustomNetworkManager));
+        nMngr = FindObjectOfType<CustomNetworkManager>();
 
         if (!NetworkServer.active)
         {

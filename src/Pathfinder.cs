@@ -43,7 +43,7 @@ public class Pathfinder : MonoBehaviour
         GameObject[] objects = GameObject.FindGameObjectsWithTag("PathPoint");
         foreach(GameObject g in objects)
         {
-            PathPoint p = g.AddComponent(typeof(PathPoint)) as PathPoint;
+            PathPoint p = g.AddComponent<PathPoint>();
             allPathPoints.Add(p);
         }
         foreach(PathPoint p in allPathPoints)

@@ -114,12 +114,12 @@ public class SyncDB : NetworkBehaviour
         onServerStateChange.Invoke();
         if (_cs == CurrentState.SecurityWin)
         {
-            ((HackerMenuManager)GameObject.FindObjectOfType(typeof(HackerMenuManager))).SwitchCurrentMenu(hackerObj.isLocalPlayer ? HackerMenuManager.Menu.Lose : HackerMenuManager.Menu.Win);
+            FindObjectOfType<HackerMenuManager>().SwitchCurrentMenu(hackerObj.isLocalPlayer ? HackerMenuManager.Menu.Lose : HackerMenuManager.Menu.Win);
 
         }
         if (_cs == CurrentState.HackerWin)
         {
-            ((HackerMenuManager)GameObject.FindObjectOfType(typeof(HackerMenuManager))).SwitchCurrentMenu(hackerObj.isLocalPlayer ? HackerMenuManager.Menu.Win : HackerMenuManager.Menu.Lose);
+            FindObjectOfType<HackerMenuManager>().SwitchCurrentMenu(hackerObj.isLocalPlayer ? HackerMenuManager.Menu.Win : HackerMenuManager.Menu.Lose);
         }
         // Only the security player is told that the hacker entered.
         if (_cs == CurrentState.Game && securityObj.isLocalPlayer)

@@ -44,14 +44,13 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Engine.Destroy(obj); }
         public static void DontDestroyOnLoad(Object obj) { Engine.RootOf(obj).keep = true; }
 
-        public static Object FindObjectOfType(System.Type type)
+        public static T FindObjectOfType<T>() where T : Object
         {
             foreach (Component c in Engine.components)
-                if (!c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy)
-                    return c;
+                if (!c.destroyed && c is T found && c.gameObject.activeInHierarchy)
+                    return found;
             return null;
         }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
     }
 
     public sealed class GameObject : Object
@@ -89,10 +88,9 @@ namespace UnityEngine
                 Engine.Awake(this);
         }
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(System.Type type)
+        public T AddComponent<T>() where T : Component
         {
-            Component c = (Component)System.Activator.CreateInstance(type, true);
+            T c = (T)System.Activator.CreateInstance(typeof(T), true);
             Engine.Attach(this, c);
             if (activeInHierarchy)
                 Engine.Awake(this);
